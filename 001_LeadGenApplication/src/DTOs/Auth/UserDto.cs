@@ -1,0 +1,6 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace LeadGen.Application.DTOs.Auth;
+
+/// <summary>Exposed user details — excludes password hash.</summary>
+public sealed record UserDto(int Id, string Username, string FullName, string Email, string Role);
