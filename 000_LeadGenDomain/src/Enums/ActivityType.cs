@@ -1,0 +1,10 @@
+namespace LeadGen.Domain.Enums;
+
+public enum ActivityType
+{
+    Note,
+    Call,
+    Email,
+    Meeting,
+    StatusChange
+}

@@ -1,0 +1,10 @@
+namespace LeadGen.Domain.Enums;
+
+public enum LeadStatus
+{
+    New,
+    Contacted,
+    Qualified,
+    Won,
+    Lost
+}
