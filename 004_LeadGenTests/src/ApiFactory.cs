@@ -37,6 +37,7 @@ public sealed class ApiFactory : WebApplicationFactory<Program>
 
     public static LeadGenDbContext Context(string database)
     {
+        // Npgsql reads this switch once, so it is set here too, before a test's first connection.
         AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
         return new LeadGenDbContext(new DbContextOptionsBuilder<LeadGenDbContext>()
             .UseNpgsql(ConnectionString(database)).Options);
