@@ -28,6 +28,7 @@ public sealed class RuleTests
     [InlineData("Head of Lead Generation", 25)]
     [InlineData("Sales Manager", 15)]
     [InlineData("Engineer", 5)]
+    [InlineData("Marketing Coordinator", 5)]
     [InlineData(" ", 0)]
     public void SeniorityRule_ChecksExecutiveBeforeManagement(string title, int points) =>
         Assert.Equal(points, new SeniorityRule().Evaluate(new Lead { JobTitle = title }));

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using LeadGen.Domain.Entities;
 
 namespace LeadGen.Application.Scoring;
@@ -12,8 +13,8 @@ public sealed class SeniorityRule : ILeadScoringRule
     public string Name => "Seniority";
 
     /// <summary>
-    /// Returns 25 for executive titles, 15 for management titles, 5 for any other title, and 0 when
-    /// the title is blank.
+    /// Returns 25 for executive titles (executive keywords match whole words only, so "coordinator"
+    /// is not "coo"), 15 for management titles, 5 for any other title, and 0 when the title is blank.
     /// </summary>
     public int Evaluate(Lead lead)
     {
@@ -22,7 +23,7 @@ public sealed class SeniorityRule : ILeadScoringRule
         var title = lead.JobTitle.ToLowerInvariant();
         // The executive list is checked first, so "Head of Lead Generation" scores 25 even though
         // it contains "lead".
-        if (Executive.Any(title.Contains)) return 25;
+        if (Executive.Any(k => Regex.IsMatch(title, $@"\b{Regex.Escape(k)}\b"))) return 25;
         if (Management.Any(title.Contains)) return 15;
         return 5;
     }
